@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using ADAShared.Interface;
-using ADAShared.Hotkeys;
 using ADA.Settings;
 using ADAShared;
 using ADAShared.Objects;
@@ -41,6 +40,7 @@ namespace ADA
             Menu.ShowImageMargin = false;
             Menu.ShowCheckMargin = false;
             Menu.Items.Add("Hide");
+            searchBar.ContextMenuStrip = Menu;
             Menu.Opening += new System.ComponentModel.CancelEventHandler(Menu_Opening);
             Menu.ItemClicked += new ToolStripItemClickedEventHandler(Menu_ItemClicked);
             
@@ -111,7 +111,7 @@ namespace ADA
                         break;
                     case "Hide":
                         searchBar.searchresults.Visible = false;
-                        Parent.Hide();    
+                        Hide();
                         break;
                 }
 

@@ -141,7 +141,7 @@ namespace ADA.Connections
                            image = (Bitmap)v.Photo.Image;
 
                        string f = DataSet.GetConfigurationFolder(System.Environment.SpecialFolder.ApplicationData);
-                       string file = Path.Combine(f, "Avatars\\" + Statics.Remote.Address.Bare + ".avatar");
+                       string file = Path.Combine(f, "Avatars", Statics.Remote.Address.Bare + ".avatar");
                        // The image is saved and hashed before Dispose; reordering would use a
                        // disposed bitmap.
                        image.Save(file);

@@ -20,6 +20,7 @@ namespace ADA.Interface
             Width = 26;
             ClearBackground = true;
             Dock = DockStyle.Top;
+            AllowDrop = true;
             img_on = null;
             img_back = null;
             this.Resize += new EventHandler(CallParking_Resize);
@@ -51,7 +52,7 @@ namespace ADA.Interface
                 dragdrop = (DragDropObject)e.Data.GetData(typeof(DragDropObject));
             }
 
-            if (dragdrop != null && typeof(Call) == dragdrop.GetType())
+            if (dragdrop != null && typeof(Call) == dragdrop.Data.GetType())
             {
                 Call call = (Call)dragdrop.Data;
                 e.Effect = DragDropEffects.Move;
@@ -69,11 +70,12 @@ namespace ADA.Interface
                 dragdrop = (DragDropObject)e.Data.GetData(typeof(DragDropObject));
             }
 
-            if (dragdrop != null && typeof(Call) == dragdrop.GetType())
+            if (dragdrop != null && typeof(Call) == dragdrop.Data.GetType())
             {                
                 Call call = (Call)dragdrop.Data;
                 CallAction action = new ADAShared.Objects.CallAction();
                 action.Action = "CallPark";
+                Statics.Remote.SendCallAction(call, action);
             }
             // Clears the highlight here as well, because DragLeave is not raised when the drop
             // completes.

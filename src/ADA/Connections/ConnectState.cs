@@ -1,0 +1,12 @@
+namespace ADA.Connections
+{
+    public enum ConnectState
+    {
+        Disconnected,
+        Connecting,
+        Authenticated,
+        Reconnecting
+    }
+
+    public delegate void ConnectionStateHandler(object source, ConnectState state);
+}

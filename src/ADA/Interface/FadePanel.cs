@@ -1,0 +1,12 @@
+using System.Windows.Forms;
+
+namespace ADA.Interface
+{
+    public class FadePanel : Panel
+    {
+        public FadePanel()
+        {
+            DoubleBuffered = true;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace ADAShared.Objects
+{
+    public class CallAction
+    {
+        public string Action;
+    }
+}

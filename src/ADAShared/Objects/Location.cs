@@ -1,0 +1,10 @@
+namespace ADAShared.Objects
+{
+    public enum Location
+    {
+        initialization,
+        servers,
+        vars,
+        license
+    }
+}
