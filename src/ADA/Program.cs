@@ -37,8 +37,15 @@ namespace ADA
             Statics.RemoteSettings = new RemoteSettings();
             Statics.Harness = new Harness();
             Statics.SettingsForm = new SettingsForm();
+            Statics.SettingsForm.FormClosing += new FormClosingEventHandler(SettingsForm_FormClosing);
             Deskbar = new DeskbarForm();
             Statics.Login = new LoginForm();
+            // Handles are made on this thread, so that connection events raised on the XMPP
+            // thread are marshalled back to it.
+            foreach (Form form in new Form[] { Statics.Harness, Statics.SettingsForm, Deskbar, Statics.Login })
+            {
+                IntPtr handle = form.Handle;
+            }
 
             ContextMenuStrip menu = new ContextMenuStrip();
             menu.Items.Add("Settings", null, new EventHandler(Settings_Click));
@@ -66,6 +73,18 @@ namespace ADA
             else
             {
                 Statics.Login.Show();
+            }
+        }
+
+        /// <summary>
+        /// Closing the settings window hides it, so the same instance is shown again.
+        /// </summary>
+        static void SettingsForm_FormClosing(object sender, FormClosingEventArgs e)
+        {
+            if (e.CloseReason == CloseReason.UserClosing)
+            {
+                e.Cancel = true;
+                Statics.SettingsForm.Hide();
             }
         }
 
