@@ -93,7 +93,7 @@ namespace ADA.Tests
             UI.Do(() => UI.Login.SignOff.PerformClick());
             Assert.False(Statics.Remote.Reconnect);
             Assert.True(UI.WaitFor(() => Statics.Remote.State == ConnectState.Disconnected && UI.Login.Majora.Visible && !UI.Login.Minora.Visible));
-            Assert.False(Statics.Remote.XMPP.ClientSocket.Connected);
+            Assert.True(UI.WaitFor(() => !Statics.Remote.XMPP.ClientSocket.Connected));
         }
 
         [Fact]

@@ -20,6 +20,7 @@ namespace ADAShared
         public SkinnedForm()
         {
             FormBorderStyle = FormBorderStyle.None;
+            StartPosition = FormStartPosition.Manual;
             formBackground.Dock = DockStyle.Fill;
             formBackground.BackColor = Color.White;
             formBackground.BorderStyle = BorderStyle.FixedSingle;

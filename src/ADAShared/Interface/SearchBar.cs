@@ -45,6 +45,9 @@ namespace ADAShared.Interface
             }
             searchresults.PositionSearch();
             searchresults.Show();
+            // Showing the results may take the focus; typing goes on in the bar.
+            FindForm().Activate();
+            tbSearch.Focus();
         }
 
         public void HideSearchResults()
