@@ -57,6 +57,7 @@ namespace agsXMPP
             }
             if (ClientSocket.Tcp != null)
                 ClientSocket.Tcp.Close();
+            ClientSocket.Tcp = null;
         }
 
         public void Send(Element e)
@@ -149,6 +150,7 @@ namespace agsXMPP
             finally
             {
                 tcp.Close();
+                ClientSocket.Tcp = null;
                 if (OnClose != null)
                     OnClose(this);
             }
