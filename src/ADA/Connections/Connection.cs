@@ -80,15 +80,8 @@ namespace ADA.Connections
             ConnectionInitialize initialize = new ConnectionInitialize();
             new DiscoManager(XMPP).DisoverItems(new Jid(XMPP.Server), new IqCB(initialize.OnDiscoServerResult), null);
 
-            IQ vcard = new IQ(IqType.get, XMPP.MyJID, null);
-            vcard.GenerateId();
-            vcard.AddChild(new Vcard());
-            SendIq(vcard, new IqCB(ConnectionInitialize.VcardRetreived), null);
-
-            IQ roster = new IQ(IqType.get, XMPP.MyJID, null);
-            roster.GenerateId();
-            roster.AddChild(new Element("query", "jabber:iq:roster"));
-            SendIq(roster, new IqCB(RosterRetrieved), null);
+            Send(IqType.get, null, new Vcard(), new IqCB(ConnectionInitialize.VcardRetreived));
+            Send(IqType.get, null, new Element("query", "jabber:iq:roster"), new IqCB(RosterRetrieved));
         }
 
         private void RosterRetrieved(object sender, IQ iq, object data)
@@ -163,10 +156,15 @@ namespace ADA.Connections
 
         private void SendToService(Element payload)
         {
-            IQ iq = new IQ(IqType.set, XMPP.MyJID, Statics.ADAServer);
+            Send(IqType.set, Statics.ADAServer, payload, new IqCB(ServiceResult));
+        }
+
+        private void Send(IqType type, Jid to, Element payload, IqCB cb)
+        {
+            IQ iq = new IQ(type, XMPP.MyJID, to);
             iq.GenerateId();
             iq.AddChild(payload);
-            SendIq(iq, new IqCB(ServiceResult), null);
+            SendIq(iq, cb, null);
         }
 
         private void ServiceResult(object sender, IQ iq, object data)
