@@ -223,8 +223,9 @@ namespace ADA.Tests
             Assert.Equal(2, UI.Get(() => bar.searchBar.searchresults.Results.Items.Count));
             UI.Do(() => bar.Left += 30);
             Assert.Equal(UI.Get(() => bar.Left), UI.Get(() => bar.searchBar.searchresults.Left));
-            UI.Call(bar, "WndProc", Message.Create(bar.Handle, 0x001C, IntPtr.Zero, IntPtr.Zero));
-            Assert.False(UI.Get(() => bar.searchBar.searchresults.Visible));
+            Assert.Null(UI.Get(() => Form.ActiveForm));
+            UI.Call(bar, "OnDeactivate", EventArgs.Empty);
+            Assert.True(UI.WaitFor(() => !bar.searchBar.searchresults.Visible));
             UI.Do(() => bar.searchBar.tbSearch.Text = "zzz");
             Assert.False(UI.Get(() => bar.searchBar.searchresults.Visible));
             UI.Do(() => bar.searchBar.tbSearch.Text = "");

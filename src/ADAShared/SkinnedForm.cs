@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -16,6 +17,7 @@ namespace ADAShared
         private Point dragOffset;
         private Point dragStart;
         private bool dragging = false;
+        private static Timer deactivateTimer;
 
         public SkinnedForm()
         {
@@ -49,6 +51,45 @@ namespace ADAShared
         {
             base.OnResize(e);
             pbClose.Location = new Point(ClientSize.Width - pbClose.Width - 6, 6);
+        }
+
+        protected override void OnDeactivate(EventArgs e)
+        {
+            base.OnDeactivate(e);
+            CheckApplicationDeactivated();
+        }
+
+        /// <summary>
+        /// Mono's X11 driver sends no WM_ACTIVATEAPP: a moment after a form has lost the activation,
+        /// if no form of this application is active, the skinned forms get it from here.
+        /// </summary>
+        public static void CheckApplicationDeactivated()
+        {
+            if (deactivateTimer == null)
+            {
+                deactivateTimer = new Timer();
+                deactivateTimer.Interval = 250;
+                deactivateTimer.Tick += new EventHandler(DeactivateTimer_Tick);
+            }
+            deactivateTimer.Stop();
+            deactivateTimer.Start();
+        }
+
+        private static void DeactivateTimer_Tick(object sender, EventArgs e)
+        {
+            deactivateTimer.Stop();
+            if (Form.ActiveForm != null)
+            {
+                return;
+            }
+            foreach (Form form in new ArrayList(Application.OpenForms))
+            {
+                if (form is SkinnedForm)
+                {
+                    Message m = Message.Create(form.Handle, 0x001C, IntPtr.Zero, IntPtr.Zero);
+                    ((SkinnedForm)form).WndProc(ref m);
+                }
+            }
         }
 
         /// <summary>

@@ -70,6 +70,12 @@ namespace ADAShared.Interface
             TopMost = true;
             Results.Dock = DockStyle.Fill;
             Controls.Add(Results);
+            Deactivate += new EventHandler(SearchResults_Deactivate);
+        }
+
+        private void SearchResults_Deactivate(object sender, EventArgs e)
+        {
+            SkinnedForm.CheckApplicationDeactivated();
         }
 
         protected override bool ShowWithoutActivation
