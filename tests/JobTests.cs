@@ -187,6 +187,7 @@ namespace ADA.Tests
             UI.Call(bar.searchBar, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, 4, 4, 0));
             UI.Call(bar.searchBar, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 4, 4, 0));
             Assert.True(UI.Get(() => Screen.PrimaryScreen.WorkingArea.Contains(bar.Bounds)));
+            Assert.Equal(UI.Get(() => bar.Left).ToString(), Setting("DeskbarLeft"));
 
             UI.Call(bar, "OnKeyUp", new KeyEventArgs(Keys.Control | Keys.Shift | Keys.H));
             Assert.True(UI.Get(() => bar.Visible));

@@ -144,7 +144,7 @@ namespace ADA
 
         void Deskbar_BoundsChanged(object sender, EventArgs e)
         {
-            // The position is saved before VerifyInScreenBounds runs.
+            VerifyInScreenBounds();
             VariablePro variable = UserSettings.GetVariable("DeskbarLeft");
             variable.Value = this.Left.ToString();
             variable.SaveChanges();
@@ -152,8 +152,6 @@ namespace ADA
             variable = UserSettings.GetVariable("DeskbarTop");
             variable.Value = this.Top.ToString();
             variable.SaveChanges();
-
-            VerifyInScreenBounds();
         }
 
         void DeskbarForm_LocationChanged(object sender, EventArgs e)
