@@ -52,6 +52,9 @@ namespace ADA.Tests
             panel = UI.Get(() => new LoginPanel());
             Assert.Equal("username@pbx", panel.Address.Text);
             Assert.False(panel.cbAutoLogin.Checked);
+            UserSettings.GetVariable("Address").Value = "https://pbx.example";
+            panel = UI.Get(() => new LoginPanel());
+            Assert.False(panel.Password.Enabled || panel.cbRemember.Enabled);
         }
 
         [Fact]

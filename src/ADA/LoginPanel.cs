@@ -61,11 +61,12 @@ namespace ADA
             Address.Top += 17;
             Address.Left = 11;
             Address.Width = 145;
+            // Attached first, so that a saved http(s) address disables the password options too.
+            Address.TextChanged += new EventHandler(Address_TextChanged);
             // A saved address of two characters or fewer is treated as unset, and the placeholder
             // is shown instead.
             Address.Text = ADA.Settings.UserSettings.GetVariable("Address").Value.Length > 2 ? ADA.Settings.UserSettings.GetVariable("Address").Value : "username@pbx";
             Majora.Controls.Add(Address);
-            Address.TextChanged += new EventHandler(Address_TextChanged);
             Address.BringToFront();
             OptionTip.SetToolTip(Address,
                 @"This is the account you would like to login with. It should
