@@ -80,7 +80,7 @@ namespace ADA.Tests
 
             UI.SignOff();
             UI.Do(() => { UI.Login.Password.Text = "wrong"; UI.Login.SignOn.PerformClick(); });
-            Assert.True(UI.WaitFor(() => Statics.Remote.State == ConnectState.Disconnected && UI.Login.Majora.Visible));
+            Assert.True(UI.WaitFor(() => Statics.Remote.State == ConnectState.Disconnected && UI.Login.EntryPanel.Visible));
 
             UI.Do(() => { UI.Login.Address.Text = "https://pbx.example"; UI.Login.SignOn.PerformClick(); });
             Assert.Equal(ConnectState.Authenticated, Statics.Remote.State);
@@ -95,7 +95,7 @@ namespace ADA.Tests
             UI.SignOn("alice@localhost");
             UI.Do(() => UI.Login.SignOff.PerformClick());
             Assert.False(Statics.Remote.Reconnect);
-            Assert.True(UI.WaitFor(() => Statics.Remote.State == ConnectState.Disconnected && UI.Login.Majora.Visible && !UI.Login.Minora.Visible));
+            Assert.True(UI.WaitFor(() => Statics.Remote.State == ConnectState.Disconnected && UI.Login.EntryPanel.Visible && !UI.Login.StatusPanel.Visible));
             Assert.True(UI.WaitFor(() => !Statics.Remote.XMPP.ClientSocket.Connected));
         }
 

@@ -49,7 +49,7 @@ namespace ADA.Tests
             try
             {
                 UI.Do(() => { UI.Login.Address.Text = "alice@localhost"; UI.Login.Password.Text = "secret"; UI.Login.SignOn.PerformClick(); });
-                Assert.True(UI.WaitFor(() => Statics.Remote.State == ConnectState.Disconnected && UI.Login.Majora.Visible));
+                Assert.True(UI.WaitFor(() => Statics.Remote.State == ConnectState.Disconnected && UI.Login.EntryPanel.Visible));
             }
             finally
             {

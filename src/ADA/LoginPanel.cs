@@ -17,8 +17,8 @@ namespace ADA
         public System.Windows.Forms.Label lPassword = new System.Windows.Forms.Label();
         public Glass.GlassButton SignOn = new Glass.GlassButton();
         public Glass.GlassButton SignOff = new Glass.GlassButton();
-        public System.Windows.Forms.Panel Majora = new System.Windows.Forms.Panel();
-        public System.Windows.Forms.Panel Minora = new System.Windows.Forms.Panel();
+        public System.Windows.Forms.Panel EntryPanel = new System.Windows.Forms.Panel();
+        public System.Windows.Forms.Panel StatusPanel = new System.Windows.Forms.Panel();
         public System.Windows.Forms.Label Status = new System.Windows.Forms.Label();
         ADA.Interface.FadePanel fpp = new ADA.Interface.FadePanel();
         public System.Windows.Forms.Panel Settings = new System.Windows.Forms.Panel();
@@ -30,32 +30,33 @@ namespace ADA
         {
             this.DoubleBuffered = true;
             this.Location = new System.Drawing.Point(4, 30);
-            Majora.Location = new System.Drawing.Point(0, 0);
-            Majora.Left = 0;
+            EntryPanel.Location = new System.Drawing.Point(0, 0);
+            EntryPanel.Left = 0;
             // At construction time, Width is still the default. LoginPanel_Resize later sizes both
             // panels to the panel's own size.
-            Majora.Size = new System.Drawing.Size(this.Width, 200);
-            Majora.BackColor = System.Drawing.Color.White;
-            Majora.BackgroundImage = ADA.Library.Common.GetResourceImage("LoginBackground");
-            this.Controls.Add(Majora);
+            EntryPanel.Size = new System.Drawing.Size(this.Width, 200);
+            EntryPanel.BackColor = System.Drawing.Color.White;
+            EntryPanel.BackgroundImage = ADA.Library.Common.GetResourceImage("LoginBackground");
+            this.Controls.Add(EntryPanel);
 
-            // Minora overlays Majora exactly so that switching views does not move anything.
-            Minora.Bounds = Majora.Bounds;
-            Minora.BackColor = System.Drawing.Color.White;
-            this.Controls.Add(Minora);
+            // StatusPanel overlays EntryPanel exactly so that switching views does not move
+            // anything.
+            StatusPanel.Bounds = EntryPanel.Bounds;
+            StatusPanel.BackColor = System.Drawing.Color.White;
+            this.Controls.Add(StatusPanel);
 
             Status.Font = new Font("Verdana", 8, FontStyle.Regular);
             Status.Location = new System.Drawing.Point(16, 20);
             Status.Width = this.Width - 40;
             Status.Height = 100;
             Status.Text = "Connecting...";
-            Minora.Controls.Add(Status);
+            StatusPanel.Controls.Add(Status);
 
             lAddress.Location = new System.Drawing.Point(8, 75);
             lAddress.Text = "Username";
             lAddress.BackColor = System.Drawing.Color.Transparent;
             lAddress.AutoSize = true;
-            Majora.Controls.Add(lAddress);
+            EntryPanel.Controls.Add(lAddress);
 
             Address.Location = lAddress.Location;
             Address.Top += 17;
@@ -66,7 +67,7 @@ namespace ADA
             // A saved address of two characters or fewer is treated as unset, and the placeholder
             // is shown instead.
             Address.Text = ADA.Settings.UserSettings.GetVariable("Address").Value.Length > 2 ? ADA.Settings.UserSettings.GetVariable("Address").Value : "username@pbx";
-            Majora.Controls.Add(Address);
+            EntryPanel.Controls.Add(Address);
             Address.BringToFront();
             OptionTip.SetToolTip(Address,
                 @"This is the account you would like to login with. It should
@@ -78,7 +79,7 @@ be in the form of manageruser@hostname.com.");
             lPassword.BackColor = System.Drawing.Color.Transparent;
             lPassword.Text = "Password";
             lPassword.AutoSize = true;
-            Majora.Controls.Add(lPassword);
+            EntryPanel.Controls.Add(lPassword);
 
             Password.Location = lPassword.Location;
             Password.Left = Address.Left;
@@ -88,7 +89,7 @@ be in the form of manageruser@hostname.com.");
             // The stored password is kept encrypted and decrypted only for display in the masked
             // box.
             Password.Text = Statics.Cryptography.Decrypt(ADA.Settings.UserSettings.GetVariable("Password").Value);
-            Majora.Controls.Add(Password);
+            EntryPanel.Controls.Add(Password);
             Password.BringToFront();
             OptionTip.SetToolTip(Password,
                 "This is the password for the account you are attempting to login with.");
@@ -101,7 +102,7 @@ be in the form of manageruser@hostname.com.");
             cbRemember.Width = 145;
             cbRemember.Checked = ADA.Settings.UserSettings.GetVariable("PasswordRemember").Value == "yes";
             cbRemember.CheckedChanged += new EventHandler(cbRemember_CheckedChanged);
-            Majora.Controls.Add(cbRemember);
+            EntryPanel.Controls.Add(cbRemember);
 
             cbAutoLogin.AutoSize = true;
             cbAutoLogin.BackColor = System.Drawing.Color.Transparent;
@@ -114,7 +115,7 @@ be in the form of manageruser@hostname.com.");
             // ticked.
             cbAutoLogin.Enabled = cbRemember.Checked;
             cbAutoLogin.CheckedChanged += new EventHandler(cbAutoLogin_CheckedChanged);
-            Majora.Controls.Add(cbAutoLogin);
+            EntryPanel.Controls.Add(cbAutoLogin);
 
             this.fpp.Location = new System.Drawing.Point(10, 220);
             this.fpp.Size = new System.Drawing.Size(145, 25);
@@ -125,15 +126,15 @@ be in the form of manageruser@hostname.com.");
             SignOn.ShineColor = System.Drawing.Color.Black;
             SignOn.Location = new System.Drawing.Point(10, 220);
             SignOn.Click += new System.EventHandler(this.SignOn_Click);
-            Majora.Controls.Add(SignOn);
+            EntryPanel.Controls.Add(SignOn);
 
             SignOff.Text = "Cancel";
             SignOff.BackColor = SignOn.BackColor;
-            // Cancel takes SignOn's bounds but sits on Minora, so it appears in the same spot when
-            // the view switches.
+            // Cancel takes SignOn's bounds but sits on StatusPanel, so it appears in the same spot
+            // when the view switches.
             SignOff.Bounds = SignOn.Bounds;
             SignOff.Click += new System.EventHandler(this.SignOff_Click);
-            Minora.Controls.Add(SignOff);
+            StatusPanel.Controls.Add(SignOff);
 
             this.ParentChanged += new System.EventHandler(this.LoginPanel_ParentChanged);
             this.Resize += new System.EventHandler(this.LoginPanel_Resize);
@@ -154,8 +155,8 @@ be in the form of manageruser@hostname.com.");
                 return;
             }
 
-            // Majora holds the entry form and Minora holds the status and Cancel button. They
-            // share bounds, and exactly one is shown at a time. Authenticated leaves the
+            // EntryPanel holds the entry form and StatusPanel holds the status and Cancel button.
+            // They share bounds, and exactly one is shown at a time. Authenticated leaves the
             // visibility as it is.
             switch (state)
             {
@@ -164,19 +165,19 @@ be in the form of manageruser@hostname.com.");
                     break;
                 case ADA.Connections.ConnectState.Connecting:
                     Status.Text = "Connecting...";
-                    Majora.Visible = false;
-                    Minora.Visible = true;
+                    EntryPanel.Visible = false;
+                    StatusPanel.Visible = true;
                     break;
                 case ADA.Connections.ConnectState.Disconnected:
                     Status.Text = "Disconnected...";
                     SignOn.Text = "Sign On";
-                    Majora.Visible = true;
-                    Minora.Visible = false;
+                    EntryPanel.Visible = true;
+                    StatusPanel.Visible = false;
                     break;
                 case ADA.Connections.ConnectState.Reconnecting:
                     Status.Text = "Reconnecting...";
-                    Majora.Visible = false;
-                    Minora.Visible = true;
+                    EntryPanel.Visible = false;
+                    StatusPanel.Visible = true;
                     break;
                 default:
                     break;
@@ -205,8 +206,8 @@ be in the form of manageruser@hostname.com.");
 
         private void LoginPanel_Resize(object sender, EventArgs e)
         {
-            Majora.Size = this.Size;
-            Minora.Size = this.Size;
+            EntryPanel.Size = this.Size;
+            StatusPanel.Size = this.Size;
         }
 
         void LoginPanel_ParentChanged(object sender, System.EventArgs e)
@@ -230,17 +231,17 @@ be in the form of manageruser@hostname.com.");
             // only cancels, and only while the status view is shown.
             if (this.Visible && e.KeyChar == 13)
             {
-                if (Majora.Visible)
+                if (EntryPanel.Visible)
                 {
                     StartSignOn();
                 }
-                else if (Minora.Visible)
+                else if (StatusPanel.Visible)
                 {
                     SignOff_Click(null, EventArgs.Empty);
                 }
                 e.Handled = true;
             }
-            else if(this.Visible && e.KeyChar == 27 && Minora.Visible)
+            else if(this.Visible && e.KeyChar == 27 && StatusPanel.Visible)
             {
                 SignOff_Click(null, EventArgs.Empty);
                 e.Handled = true;
