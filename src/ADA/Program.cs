@@ -95,7 +95,7 @@ namespace ADA
 
         static void License_Click(object sender, EventArgs e)
         {
-            Statics.SettingsForm.SelectUser();
+            Statics.SettingsForm.SelectLicense();
             Statics.SettingsForm.Show();
         }
 

@@ -19,7 +19,7 @@ namespace ADA.Library.Settings
     private SettingsPanel aboutPanel = new SettingsPanel();
 
     private SettingsButton bGeneral = new SettingsButton();
-    private SettingsButton bConnection = new SettingsButton();
+    private SettingsButton bLicense = new SettingsButton();
     private SettingsButton bAbout = new SettingsButton();
     private Label licenseETA = new Label();
 
@@ -55,13 +55,13 @@ namespace ADA.Library.Settings
       formBackground.Controls.Add(bGeneral);
 
 
-      bConnection.Bounds = new Rectangle(bGeneral.Left + bGeneral.Width + 4, bGeneral.Top, bGeneral.Width, bGeneral.Height);
-      bConnection.Text = "License";
-      bConnection.Click += new EventHandler(bConnection_Click);
-      formBackground.Controls.Add(bConnection);
-      bConnection.BackColor = Color.Gainsboro;
+      bLicense.Bounds = new Rectangle(bGeneral.Left + bGeneral.Width + 4, bGeneral.Top, bGeneral.Width, bGeneral.Height);
+      bLicense.Text = "License";
+      bLicense.Click += new EventHandler(bLicense_Click);
+      formBackground.Controls.Add(bLicense);
+      bLicense.BackColor = Color.Gainsboro;
 
-      bAbout.Bounds = new Rectangle(bConnection.Left + bConnection.Width + 4, bGeneral.Top, bGeneral.Width, bGeneral.Height);
+      bAbout.Bounds = new Rectangle(bLicense.Left + bLicense.Width + 4, bGeneral.Top, bGeneral.Width, bGeneral.Height);
       bAbout.Text = "About";
       formBackground.Controls.Add(bAbout);
       bAbout.Click += new EventHandler(bAbout_Click);
@@ -81,7 +81,7 @@ namespace ADA.Library.Settings
       licensePanel.Bounds = generalPanel.Bounds;
       formBackground.Controls.Add(licensePanel);
 
-      // Final visibility is settled by SetUserSettingsEnabled below, which shows only the General
+      // Final visibility is settled by SetLicenseEnabled below, which shows only the General
       // tab.
       aboutPanel.Visible = true;
       aboutPanel.Bounds = generalPanel.Bounds;
@@ -126,7 +126,7 @@ namespace ADA.Library.Settings
 
       // Disables the License button and switches to the General tab. This must run after all
       // panels exist.
-      SetUserSettingsEnabled(false);
+      SetLicenseEnabled(false);
 
       licenseETA.Location = new Point(10, 180);
       licenseETA.Width = Width - 20;
@@ -141,40 +141,40 @@ namespace ADA.Library.Settings
       licensePanel.Controls.Add(licenseETA);
       licenseETA.BringToFront();
 
-      Label l1 = new Label();
-      l1.Location = new Point(11, 200);
-      l1.Width = Width - 20;
-      l1.Text = Statics.Version;
-      l1.BackColor = Color.Transparent;
-      l1.TextAlign = ContentAlignment.MiddleCenter;
-      l1.Font = new Font("Verdana", 8f, FontStyle.Bold);
-      licensePanel.Controls.Add(l1);
-      l1.BringToFront();
+      Label lVersion = new Label();
+      lVersion.Location = new Point(11, 200);
+      lVersion.Width = Width - 20;
+      lVersion.Text = Statics.Version;
+      lVersion.BackColor = Color.Transparent;
+      lVersion.TextAlign = ContentAlignment.MiddleCenter;
+      lVersion.Font = new Font("Verdana", 8f, FontStyle.Bold);
+      licensePanel.Controls.Add(lVersion);
+      lVersion.BringToFront();
 
 
-      PictureBox im = new PictureBox();
+      PictureBox aboutImage = new PictureBox();
 
-      im.Image = Common.GetResourceImage("AboutBackground");
-      aboutPanel.Controls.Add(im);
-      im.SizeMode = PictureBoxSizeMode.AutoSize;
+      aboutImage.Image = Common.GetResourceImage("AboutBackground");
+      aboutPanel.Controls.Add(aboutImage);
+      aboutImage.SizeMode = PictureBoxSizeMode.AutoSize;
 
-      im.Top = 0;
-      im.Left = 0;
+      aboutImage.Top = 0;
+      aboutImage.Left = 0;
 
-      im.BringToFront();
+      aboutImage.BringToFront();
 
-      LinkLabel l2 = new LinkLabel();
+      LinkLabel lCopyright = new LinkLabel();
 
       // The link is a child of the image, but its top is computed from the panel height, 28 px up
       // from the bottom.
-      l2.Location = new Point(10, aboutPanel.Height - 28);
-      l2.Text = "©2008 Cyvato, Inc.";
-      l2.AutoSize = true;
-      l2.BackColor = Color.White;
-      l2.Font = new Font("Verdana", 8f, FontStyle.Bold);
-      im.Controls.Add(l2);
-      l2.BringToFront();
-      l2.MouseClick += new MouseEventHandler(aboutCyvato_MouseClick);
+      lCopyright.Location = new Point(10, aboutPanel.Height - 28);
+      lCopyright.Text = "©2008 Cyvato, Inc.";
+      lCopyright.AutoSize = true;
+      lCopyright.BackColor = Color.White;
+      lCopyright.Font = new Font("Verdana", 8f, FontStyle.Bold);
+      aboutImage.Controls.Add(lCopyright);
+      lCopyright.BringToFront();
+      lCopyright.MouseClick += new MouseEventHandler(aboutCyvato_MouseClick);
 
 
       
@@ -340,15 +340,15 @@ namespace ADA.Library.Settings
     /// <summary>
     /// Opens the window on the License tab.
     /// </summary>
-    public void SelectUser()
+    public void SelectLicense()
     {
-      bConnection_Click(null, EventArgs.Empty);
+      bLicense_Click(null, EventArgs.Empty);
 
     }
 
-    public void SetUserSettingsEnabled(bool enabled)
+    public void SetLicenseEnabled(bool enabled)
     {
-      bConnection.SetEnabled(enabled);
+      bLicense.SetEnabled(enabled);
       
       bGeneral_Click(null, EventArgs.Empty);
     }
@@ -411,7 +411,7 @@ namespace ADA.Library.Settings
       bGeneral.Selected = true;
       generalPanel.Visible = true;
 
-      bConnection.Selected = false;
+      bLicense.Selected = false;
       licensePanel.Visible = false;
 
       bAbout.Selected = false;
@@ -421,12 +421,12 @@ namespace ADA.Library.Settings
      
     }
 
-    private void bConnection_Click(object sender, EventArgs e)
+    private void bLicense_Click(object sender, EventArgs e)
     {
       bGeneral.Selected = false;
       generalPanel.Visible = false;
 
-      bConnection.Selected = true;
+      bLicense.Selected = true;
       licensePanel.Visible = true;
 
       bAbout.Selected = false;
@@ -439,7 +439,7 @@ namespace ADA.Library.Settings
       bGeneral.Selected = false;
       licensePanel.Visible = false;
 
-      bConnection.Selected = false;
+      bLicense.Selected = false;
       generalPanel.Visible = false;
 
       bAbout.Selected = true;
