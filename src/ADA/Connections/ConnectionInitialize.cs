@@ -71,7 +71,7 @@ namespace ADA.Connections
         public void ThreadProc(Object stateInfo)
         {
             DiscoManager disco = (DiscoManager)stateInfo;
-            for (int i = 0; i < 15 * 3; ++i)
+            for (int i = 0; i < 45; ++i)
             {
                 Thread.Sleep(1000);
                 if (!Statics.Remote.XMPP.ClientSocket.Connected)
@@ -133,7 +133,7 @@ namespace ADA.Connections
                        // is saved and announced instead.
                        if(p == null)
                        {
-                           ((DataSet)ADAShared.Statics.Data).LoadAvatar(Statics.Remote.Address.Bare);
+                           ADAShared.Statics.Data.LoadAvatar(Statics.Remote.Address.Bare);
 
                            image = ADA.Library.Common.GetResourceImage("ADAIcon");
                        }

@@ -54,7 +54,6 @@ namespace ADA.Interface
 
             if (dragdrop != null && typeof(Call) == dragdrop.Data.GetType())
             {
-                Call call = (Call)dragdrop.Data;
                 e.Effect = DragDropEffects.Move;
                 // Highlights the button while an accepted call hovers over it. DragLeave and
                 // DragDrop both clear this highlight.
@@ -102,8 +101,7 @@ namespace ADA.Interface
             
             String drawString = "Call Parking";
             // Measure string.
-            SizeF stringSize = new SizeF();
-            stringSize = pe.Graphics.MeasureString(drawString, mFont);
+            SizeF stringSize = pe.Graphics.MeasureString(drawString, mFont);
 
             // The hint is set before base.OnPaint so that whatever the base class draws next is
             // rendered with it.
