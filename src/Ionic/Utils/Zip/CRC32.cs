@@ -42,7 +42,7 @@ namespace Ionic.Utils.Zip
 	/// </remarks>
 	public uint GetCrc32AndCopy(Stream input, Stream output)
 	{
-	    // Starts from all ones, and line 169 inverts the result. With an empty stream no byte is
+	    // Starts from all ones, and the return inverts the result. With an empty stream no byte is
 	    // processed, so the method returns ~0xffffffff = 0.
 	    uint c = 0xffffffff;
 	    byte[] b = new byte[BUFFER_SIZE];
