@@ -30,7 +30,7 @@ namespace ADA.Tests
         }
 
         [Fact]
-        public void Job01_StartShowsSavedAccountAndTray()
+        public void StartShowsSavedAccountAndTray()
         {
             Assert.True(UI.Get(() => Statics.Login.Visible));
             Assert.Equal(new[] { "Settings", "License", "Forward Calls", "Exit" },
@@ -58,7 +58,7 @@ namespace ADA.Tests
         }
 
         [Fact]
-        public void Job02_SignOnChecksInputSavesAndAuthenticates()
+        public void SignOnChecksInputSavesAndAuthenticates()
         {
             UI.SignOff();
             UI.Do(() => UI.Login.Address.Text = "");
@@ -90,7 +90,7 @@ namespace ADA.Tests
         }
 
         [Fact]
-        public void Job03_CancelStopsReconnectAndShowsEntry()
+        public void CancelStopsReconnectAndShowsEntry()
         {
             UI.SignOn("alice@localhost");
             UI.Do(() => UI.Login.SignOff.PerformClick());
@@ -100,7 +100,7 @@ namespace ADA.Tests
         }
 
         [Fact]
-        public void Job04_RememberAutoLoginAndAutoSignOn()
+        public void RememberAutoLoginAndAutoSignOn()
         {
             UI.SignOff();
             UI.Do(() => { UI.Login.cbRemember.Checked = true; UI.Login.cbAutoLogin.Checked = true; });
@@ -126,7 +126,7 @@ namespace ADA.Tests
         }
 
         [Fact]
-        public void Job05_DiscoversTheAdaServiceAndItsErrorPath()
+        public void DiscoversTheAdaServiceAndItsErrorPath()
         {
             string name = Environment.MachineName + "-" + Guid.NewGuid().ToString("N");
             Statics.RemoteSettings.VariablesGet("ClientName").Value = name;
@@ -142,7 +142,7 @@ namespace ADA.Tests
         }
 
         [Fact]
-        public void Job06_OwnVcardSavesAvatarAndHash()
+        public void OwnVcardSavesAvatarAndHash()
         {
             string folder = DataSet.GetConfigurationFolder(Environment.SpecialFolder.ApplicationData);
             UI.SignOn("alice@localhost");
@@ -168,7 +168,7 @@ namespace ADA.Tests
         }
 
         [Fact]
-        public void Job07_DeskbarShowsHidesMovesAndOpensHarness()
+        public void DeskbarShowsHidesMovesAndOpensHarness()
         {
             DeskbarForm bar = Program.Deskbar;
             UI.SignOn("alice@localhost");
@@ -215,7 +215,7 @@ namespace ADA.Tests
         }
 
         [Fact]
-        public void Job08_DeskbarSearchesTheRoster()
+        public void DeskbarSearchesTheRoster()
         {
             DeskbarForm bar = Program.Deskbar;
             UI.SignOn("alice@localhost");
@@ -249,7 +249,7 @@ namespace ADA.Tests
         }
 
         [Fact]
-        public void Job09_SettingsWindowEditsAndSaves()
+        public void SettingsWindowEditsAndSaves()
         {
             Form settings = Statics.SettingsForm;
             UI.Do(() => Program.Tray.ContextMenuStrip.Items[0].PerformClick());
@@ -273,7 +273,7 @@ namespace ADA.Tests
         }
 
         [Fact]
-        public void Job10_LicenceRefusesKeysAndSavesWithoutOne()
+        public void LicenceRefusesKeysAndSavesWithoutOne()
         {
             Assert.True(Statics.EvalMode);
             Assert.False(Statics.ProMode);
@@ -294,7 +294,7 @@ namespace ADA.Tests
         }
 
         [Fact]
-        public void Job11_ForwardCallsSendsDestinationOnOkOnly()
+        public void ForwardCallsSendsDestinationOnOkOnly()
         {
             UI.SignOn("carol@localhost");
             Assert.True(UI.WaitFor(() => Statics.Remote.ADAServiceAvailable));
@@ -314,7 +314,7 @@ namespace ADA.Tests
         }
 
         [Fact]
-        public void Job12_CallParkingTakesCallsAndParksThem()
+        public void CallParkingTakesCallsAndParksThem()
         {
             UI.SignOn("alice@localhost");
             Assert.True(UI.WaitFor(() => Statics.Remote.ADAServiceAvailable));
@@ -335,7 +335,7 @@ namespace ADA.Tests
         }
 
         [Fact]
-        public void Job13_HoverPanelTakesTheImageSize()
+        public void HoverPanelTakesTheImageSize()
         {
             HoverPanel panel = UI.Get(() => new HoverPanel());
             Bitmap image = new Bitmap(120, 45);
@@ -347,7 +347,7 @@ namespace ADA.Tests
         }
 
         [Fact]
-        public void Job14_Crc32OfAStreamAndItsCopy()
+        public void Crc32OfAStreamAndItsCopy()
         {
             byte[] data = Encoding.ASCII.GetBytes("123456789");
             Ionic.Utils.Zip.CRC32 crc = new Ionic.Utils.Zip.CRC32();
